@@ -336,9 +336,9 @@ namespace l_System3D_WPF
                         for (k = 0; k < rulesSplit.Length; k++)
                         {
                             str = rulesSplit[k].Trim();
-                            if ((str.Length > 0) && drawString[i] == rulesSplit[k][0])
+                            if ((str.Length > 0) && drawString[i] == str[0])
                             {
-                                sb.Append(rulesSplit[k].Substring(2));
+                                sb.Append(str.Substring(2));
                                 flag = true;
                                 break;
                             }
