@@ -290,22 +290,22 @@ namespace l_System3D_WPF
         {
             Point3D currLocation = new Point3D(0, 0, 0);
             double dLineLength;
-            double dAngle1, dAngle2, dLineThickness;
+            double dAngle, dInitialAngle, dLineThickness;
             Quaternion quatRot = Quaternion.Identity;
             Quaternion quatUp = new Quaternion(new Vector3D(0, 0, 1), 90);
             Vector3D vectUp = new Vector3D(0, 0, 1);
 
             double.TryParse(TextBoxLineLength.Text, out dLineLength);
-            double.TryParse(TextboxInitialAngle.Text, out dAngle2);
-            double.TryParse(TextboxAngle.Text, out dAngle1);
+            double.TryParse(TextboxInitialAngle.Text, out dInitialAngle);
+            double.TryParse(TextboxAngle.Text, out dAngle);
             double.TryParse(TextBoxLineThickness.Text, out dLineThickness);
 
-            quatRot = quatRot * new Quaternion(vectUp, dAngle2);
-            quatUp = quatUp * new Quaternion(vectUp, dAngle2);
+            quatRot = quatRot * new Quaternion(vectUp, dInitialAngle);
+            quatUp = quatUp * new Quaternion(vectUp, dInitialAngle);
 
             MakeString();
             string str = drawString.ToString();
-            DrawStringLow(0, str.Length, str, currLocation, dLineLength, dLineThickness, dAngle1, quatRot, quatUp);
+            DrawStringLow(0, str.Length, str, currLocation, dLineLength, dLineThickness, dAngle, quatRot, quatUp);
             baseModel.Transform = transformGroup;
             baseModel.Content = model3DGroup;
         }
@@ -393,10 +393,10 @@ namespace l_System3D_WPF
             string[] rules = TextboxRules.Text.Split(new string[] { "\r\n" },
                 StringSplitOptions.RemoveEmptyEntries);
 
-            foreach (string rulee in rules)
+            foreach (string rule in rules)
             {
                 tempNode = doc.CreateElement("rule");
-                tempNode.InnerText = rulee;
+                tempNode.InnerText = rule;
                 patternNode.AppendChild(tempNode);
             }
 
@@ -472,16 +472,16 @@ namespace l_System3D_WPF
 
                         XmlNodeList nodes = doc.SelectNodes("pattern/rule");
                         TextboxRules.Clear();
-                        foreach (XmlNode nodee in nodes)
+                        foreach (XmlNode ruleNode in nodes)
                         {
-                             TextboxRules.AppendText(nodee.InnerText + "\r\n");
+                             TextboxRules.AppendText(ruleNode.InnerText + "\r\n");
                         }
 
                         nodes = doc.SelectNodes("pattern/command");
                         TextboxCommands.Clear();
-                        foreach (XmlNode nodee in nodes)
+                        foreach (XmlNode commandNode in nodes)
                         {
-                            TextboxCommands.AppendText(nodee.InnerText + "\r\n");
+                            TextboxCommands.AppendText(commandNode.InnerText + "\r\n");
                         }
                     }
                     catch (Exception ex)
@@ -599,8 +599,8 @@ namespace l_System3D_WPF
 
         private void ButtonHelp_Click(object sender, RoutedEventArgs e)
         {
-            lsystemHelp win2 = new lsystemHelp();
-            win2.ShowDialog();
+            lsystemHelp helpWindow = new lsystemHelp();
+            helpWindow.ShowDialog();
         }
     }
 }
