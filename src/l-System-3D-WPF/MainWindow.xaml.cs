@@ -88,8 +88,7 @@ namespace l_System3D_WPF
             mesh.TriangleIndices.Add(4);
             mesh.TriangleIndices.Add(5);
             mesh.TriangleIndices.Add(1);
-            GeometryModel3D geo = new GeometryModel3D(mesh, new DiffuseMaterial(new SolidColorBrush(c)));
-            return geo;
+            return new GeometryModel3D(mesh, new DiffuseMaterial(new SolidColorBrush(c)));
         }
         private Vector3D ScaleVector(Vector3D vector, double length)
         {
@@ -110,7 +109,6 @@ namespace l_System3D_WPF
         {
             Vector3D diff = p2 - p1;
             MeshGeometry3D mesh = new MeshGeometry3D();
-            GeometryModel3D line;
             Vector3D axis1 = ScaleVector(up, w / 2);
             Vector3D axis2 = Vector3D.CrossProduct(diff, axis1);
             axis2 = ScaleVector(axis2, w / 2);
@@ -135,9 +133,7 @@ namespace l_System3D_WPF
             AddTriangle(mesh, corner1, corner4, corner2);
             AddTriangle(mesh, corner5, corner6, corner8);
             AddTriangle(mesh, corner5, corner8, corner7);
-            line = new GeometryModel3D(mesh, new DiffuseMaterial(new SolidColorBrush(c)));
-
-            return line;
+            return new GeometryModel3D(mesh, new DiffuseMaterial(new SolidColorBrush(c)));
         }
 
         public MainWindow()
@@ -182,8 +178,7 @@ namespace l_System3D_WPF
         {
             Matrix3D mtx = Matrix3D.Identity;
             mtx.Rotate(q);
-            f = mtx.Transform(f * dd);
-            return f;
+            return mtx.Transform(f * dd);
         }
         /// <summary>
         /// Iterative method for drawstring
